@@ -50,13 +50,13 @@ namespace KBiGruimServer
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Console.WriteLine("ProgramLogin");
-            if (pDataIN == null || pDataIN.Length == 0 || string.IsNullOrEmpty(pDataIN[0] as string))
+            if (pDataIN == null || pDataIN.Length == 0 || string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
             {
                 pDataOUT = new object[0];
                 pStError = "Falta el login";
                 return 1;
             }
-            login = (string)pDataIN[0];
+            login = pDataIN[0].ToString();
             pDataOUT = new object[] { login, DateTime.Now };
             pStError = "";
             return 0;

@@ -44,10 +44,16 @@ namespace KBiGruimBD.Tests
             port = server.Port;
         }
 
-        static KBiGruim Connect(int port)
+        static KBiGruim Bridge(int port)
         {
             var bridge = new KBiGruim();
             bridge.Set_Appserver("localhost:" + port, "KBiGruim");
+            return bridge;
+        }
+
+        static KBiGruim Connect(int port)
+        {
+            var bridge = Bridge(port);
             object data;
             string error;
             Assert.Equal(0, bridge.ProgramLogin(new object[] { "usuario" }, out data, out error));
@@ -75,8 +81,7 @@ namespace KBiGruimBD.Tests
         [Fact]
         public void ProgramLoginAnswersLoginAndDateOrError()
         {
-            var bridge = new KBiGruim();
-            bridge.Set_Appserver("localhost:" + port, "KBiGruim");
+            var bridge = Bridge(port);
             object data;
             string error;
             Assert.Equal(1, bridge.ProgramLogin(new object[] { "" }, out data, out error));
@@ -89,8 +94,7 @@ namespace KBiGruimBD.Tests
         [Fact]
         public void CallBeforeLoginCarriesTheFaultReason()
         {
-            var bridge = new KBiGruim();
-            bridge.Set_Appserver("localhost:" + port, "KBiGruim");
+            var bridge = Bridge(port);
             var ex = Assert.Throws<COMException>(() => bridge.BuscarFechaServidor());
             Assert.Equal("No se ha realizado el login", ex.Message);
         }
