@@ -82,7 +82,7 @@ namespace KBiGruimServer
             lock (providers)
             {
                 List<string> rows = Rows(ProviderName);
-                List<string> records = Count == -1 ? rows.ToList() : rows.Take(Count).ToList();
+                List<string> records = (Count == -1 ? rows : rows.Take(Count)).ToList();
                 RecsOut = records.Count;
                 return Packet(records);
             }
@@ -92,7 +92,7 @@ namespace KBiGruimServer
         {
             Call("AS_DataRequest");
             lock (providers)
-                return Packet(Rows(ProviderName).Where(row => row.Contains(Data[0].ToString())).ToList());
+                return Packet(Rows(ProviderName).Where(row => row.Contains(Data[0].ToString())));
         }
 
         public object AS_GetProviderNames()
