@@ -70,11 +70,11 @@ namespace KBiGruimBD
                 return xObj == null ? DBNull.Value : xObj;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may have applied the delta already, so it is not sent again.
                 InicializaServer();
-                var obj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return obj == null ? DBNull.Value : obj;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -323,18 +323,18 @@ namespace KBiGruimBD
             catch (CommunicationException Message)
             {
 
-                // On a communication or timeout failure nothing is thrown. The method returns 0
-                // with p_data_out set to 0 and the exception text in p_txtError. InicializaServer
-                // treats only a result of 1 as a failed login.
+                // On a communication or timeout failure nothing is thrown. The method returns 1
+                // with p_data_out set to 0 and the exception text in p_txtError, so InicializaServer
+                // reports the failed login.
                 p_data_out = 0;
                 p_txtError = Message.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException Message)
             {
                 p_data_out = 0;
                 p_txtError = Message.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -547,14 +547,11 @@ namespace KBiGruimBD
                 return iRes;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may have executed the statement already, so it is not sent again.
                 InicializaServer();
-                object[] xParams = (object[])pDataIN;
-                object[] mParams;
-                int iRes2 = com.EjecutarSQL(xParams, out mParams, out pStError);
-                pDataOUT = mParams;
-                return iRes2;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -564,12 +561,14 @@ namespace KBiGruimBD
 
         /// <summary>
         /// The two values are kept for InicializaServer. The com field is replaced by a new channel
-        /// on every call, and later calls use whichever channel was created last.
+        /// on every call, after the previous one is aborted.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<KBiGruimBD.ServiceReference.IKBiGruimWCF>(valueA, valueB).Channel;
         }
 

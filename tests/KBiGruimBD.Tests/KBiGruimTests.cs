@@ -2,7 +2,11 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.ServiceModel;
 using System.Text;
 using KBiGruimServer;
@@ -32,6 +36,43 @@ namespace KBiGruimBD.Tests
         public void Dispose()
         {
             host.Abort();
+        }
+    }
+
+    // Passes the bridge's calls on to its channel, but loses the reply of the first one, as when a
+    // call times out after the server has run it.
+    sealed class ReplyLost : RealProxy, IRemotingTypeInfo
+    {
+        readonly object channel;
+        bool lost;
+
+        ReplyLost(object channel) : base(typeof(ServiceReference.IKBiGruimWCF))
+        {
+            this.channel = channel;
+        }
+
+        public string TypeName { get; set; }
+
+        public bool CanCastTo(Type type, object o)
+        {
+            return true;
+        }
+
+        public override IMessage Invoke(IMessage msg)
+        {
+            var call = (IMethodCallMessage)msg;
+            object[] args = call.Args;
+            object result = call.MethodBase.Invoke(channel, args);
+            if (lost)
+                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+            lost = true;
+            return new ReturnMessage(new TimeoutException(), call);
+        }
+
+        public static void Into(KBiGruim bridge)
+        {
+            FieldInfo com = typeof(KBiGruim).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+            com.SetValue(bridge, new ReplyLost(com.GetValue(bridge)).GetTransparentProxy());
         }
     }
 
@@ -111,6 +152,10 @@ namespace KBiGruimBD.Tests
             Assert.Equal("uno", Text(bridge.AS_GetRecords("records", 1, out recs, 0, null, ref param, ref owner)));
             Assert.Equal(1, recs);
             Assert.Equal("", param);
+
+            ReplyLost.Into(bridge);
+            Assert.Throws<COMException>(() => bridge.AS_ApplyUpdates("records", Packet("tres"), 0, out errors, ref owner));
+            Assert.Equal("uno\ndos\ntres", Text(bridge.AS_GetRecords("records", -1, out recs, 0, null, ref param, ref owner)));
         }
 
         [Fact]
@@ -145,6 +190,9 @@ namespace KBiGruimBD.Tests
             Assert.Equal(1, bridge.Generic(new object[] { "B" }, out data));
             Assert.Equal(new object[] { "B=2" }, data);
             Assert.Equal(0, bridge.Generic(new object[] { "Z" }, out data));
+
+            ReplyLost.Into(bridge);
+            Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "A=1" }, out data, out error));
         }
 
         [Fact]
@@ -187,10 +235,14 @@ namespace KBiGruimBD.Tests
             int recs;
             Assert.Equal("fila", Text(bridge.AS_GetRecords("restart", -1, out recs, 0, "", ref param, ref owner)));
 
+            var other = Connect(ownPort);
             host.Abort();
             host = KBiGruimService.Open(ownPort, "KBiGruim");
             var ex = Assert.Throws<COMException>(() => bridge.BuscarFechaServidor());
             Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", ex.Message);
+            object data;
+            string error;
+            Assert.Equal(1, other.ProgramLogin(new object[] { "usuario" }, out data, out error));
             host.Abort();
         }
 
