@@ -56,9 +56,9 @@ namespace KBiGruimBD
                 // than an Empty one.
                 return obj == null ? DBNull.Value : obj;
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
             catch (CommunicationException)
             {
@@ -112,9 +112,9 @@ namespace KBiGruimBD
                 Params = "";
                 return obj;
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
 
             catch (CommunicationException)
@@ -162,9 +162,9 @@ namespace KBiGruimBD
             {
                 return com.AS_DataRequest(ProviderName, xData);                
             }            
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
             catch (CommunicationException)
             {
@@ -191,9 +191,9 @@ namespace KBiGruimBD
             {
                 return com.AS_GetProviderNames();
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
             catch (CommunicationException)
             {
@@ -218,9 +218,9 @@ namespace KBiGruimBD
             {
                 return com.AS_GetParams(ProviderName, ref OwnerData);
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
             catch (CommunicationException)
             {
@@ -245,9 +245,9 @@ namespace KBiGruimBD
             {
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
 
             catch (CommunicationException)
@@ -280,13 +280,13 @@ namespace KBiGruimBD
             {
                 com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (CommunicationException Message)
+            catch (CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
             catch (TimeoutException ex)
             {
@@ -316,24 +316,24 @@ namespace KBiGruimBD
                 p_data_out = mParm;
                 return iRes;
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (CommunicationException Message)
+            catch (CommunicationException ex)
             {
 
                 // On a communication or timeout failure nothing is thrown. The method returns 1
                 // with p_data_out set to 0 and the exception text in p_txtError, so InicializaServer
                 // reports the failed login.
                 p_data_out = 0;
-                p_txtError = Message.Message;
+                p_txtError = ex.Message;
                 return 1;
             }
-            catch (TimeoutException Message)
+            catch (TimeoutException ex)
             {
                 p_data_out = 0;
-                p_txtError = Message.Message;
+                p_txtError = ex.Message;
                 return 1;
             }
             catch (Exception ex)
@@ -366,9 +366,9 @@ namespace KBiGruimBD
                 return iRes;
 
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
             catch (CommunicationException ex)
             {
@@ -392,9 +392,9 @@ namespace KBiGruimBD
             {
                 return com.BuscarFechaServidor();
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
 
             catch (CommunicationException ex)
@@ -421,9 +421,9 @@ namespace KBiGruimBD
             {
                 com.ActualizarSalidas(pStCodProg);
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
             catch (CommunicationException ex)
             {
@@ -448,9 +448,9 @@ namespace KBiGruimBD
                 com.BuscarPathProgramaArreglo(xParams, pStParams, pStTipUsua, pStCodUsua, out mParams);
                 pDataOUT = mParams;
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
             catch (CommunicationException ex)
             {
@@ -478,9 +478,9 @@ namespace KBiGruimBD
                 int iResult = com.GenerarRMT(xParams);
                 return iResult;
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
             catch (CommunicationException ex)
             {
@@ -503,9 +503,9 @@ namespace KBiGruimBD
                 object[] xParams = (object[])pDataIN;
                 com.AsignaEmpresa(xParams);
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
             catch (CommunicationException ex)
             {
@@ -531,9 +531,9 @@ namespace KBiGruimBD
                 pDataOUT = mParams;
                 return iResult;
             }
-            catch (FaultException Message)
+            catch (FaultException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(Message.Message);
+                throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
             catch (CommunicationException)
             {
