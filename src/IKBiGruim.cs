@@ -12,9 +12,9 @@ namespace KBiGruimBD
                 /// <summary>
         /// Envio al server los parámetros de DCOM
         /// </summary>
-        /// <param name="valueA"></param>
-        /// <param name="valueB"></param>
-        void Set_Appserver(string valueA, string valueB);
+        /// <param name="pStServidor">String;Entrada;Servidor y puerto (host:puerto)</param>
+        /// <param name="pStServicio">String;Entrada;Nombre del servicio</param>
+        void Set_Appserver(string pStServidor, string pStServicio);
 
         /// <summary>
         /// Realiza Login en la ejecución de un Programa.

@@ -21,8 +21,8 @@ namespace KBiGruimBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_Servidor;
+        private string g_Servicio;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 
@@ -39,7 +39,7 @@ namespace KBiGruimBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -563,13 +563,13 @@ namespace KBiGruimBD
         /// The two values are kept for InicializaServer. The com field is replaced by a new channel
         /// on every call, after the previous one is aborted.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = pStServidor;
+            g_Servicio = pStServicio;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<KBiGruimBD.ServiceReference.IKBiGruimWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<KBiGruimBD.ServiceReference.IKBiGruimWCF>(pStServidor, pStServicio).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

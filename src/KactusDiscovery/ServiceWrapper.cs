@@ -3,15 +3,15 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Creates a channel of the contract T to the service valueB on the server valueA (host:port),
+    /// Creates a channel of the contract T to the service servicio on the server servidor (host:port),
     /// over net.tcp without security.
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string servicio)
         {
             var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+                new EndpointAddress("net.tcp://" + servidor + "/" + servicio));
             Channel = factory.CreateChannel();
         }
 
