@@ -9,7 +9,7 @@ namespace KBiGruimBD
     [System.Runtime.InteropServices.Guid("235EEBE7-4452-48C0-B486-FFEE073DBFE6")]
     public interface IKBiGruim
     {
-                /// <summary>
+        /// <summary>
         /// Envio al server los parámetros de DCOM
         /// </summary>
         /// <param name="pStServidor">String;Entrada;Servidor y puerto (host:puerto)</param>

@@ -95,7 +95,7 @@ namespace KBiGruimBD
                 Params = "";
 
             object[] xParams;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 xParams = (object[])Params;
             }
@@ -475,8 +475,7 @@ namespace KBiGruimBD
             try
             {
                 object[] xParams = (object[])pDataIN;
-                int iResult = com.GenerarRMT(xParams);
-                return iResult;
+                return com.GenerarRMT(xParams);
             }
             catch (FaultException ex)
             {
